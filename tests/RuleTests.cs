@@ -34,11 +34,10 @@ namespace FroggyMod.Tests
         [InlineData("{ \"weapons\": { \"SwordIron\": ")]
         public void DataFile_MissingOrBroken_LeavesDomainsEmpty(string json)
         {
-            Assert.NotNull(World.Plugin);
-            string dir = Directory.CreateTempSubdirectory().FullName;
-            if (json != null) File.WriteAllText(Path.Combine(dir, FroggyConfig.DataFileName), json);
-            var cfg = new FroggyConfig(new ConfigFile(), Path.Combine(dir, "FroggyMod2026.dll"));
-            Assert.Contains("[FroggyMod] data file " + Path.Combine(dir, FroggyConfig.DataFileName) + " not read, no data applied", World.Capture(cfg.LoadShippedData));
+            string location = World.Location(json);
+            var cfg = new FroggyConfig(new ConfigFile(), location);
+            string path = Path.Combine(Path.GetDirectoryName(location), FroggyConfig.DataFileName);
+            Assert.Contains("[FroggyMod] data file " + path + " not read, no data applied", World.Capture(cfg.LoadShippedData));
             Assert.Empty(cfg.GetDomain("weapons"));
         }
 

@@ -36,14 +36,7 @@ namespace FroggyMod.Tests
 
         public World(string dataJson = null)
         {
-            string location = Plugin.Info.Location;
-            if (dataJson != null)
-            {
-                string dir = Directory.CreateTempSubdirectory().FullName;
-                File.WriteAllText(Path.Combine(dir, FroggyConfig.DataFileName), dataJson);
-                location = Path.Combine(dir, "FroggyMod2026.dll");
-            }
-            FroggyPlugin.Cfg = new FroggyConfig(Config, location);
+            FroggyPlugin.Cfg = new FroggyConfig(Config, dataJson != null ? Location(dataJson) : Plugin.Info.Location);
             FroggyPlugin.Cfg.LoadShippedData();
             ObjectDB.instance = null; ZNetScene.instance = null; Game.instance = null; Player.m_localPlayer = null;
 
@@ -55,6 +48,14 @@ namespace FroggyMod.Tests
         }
 
         public static FroggyConfig Cfg { get { return FroggyPlugin.Cfg; } }
+
+        // A plugin location in a new folder that holds this data file, or none when it is null.
+        public static string Location(string dataJson)
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            if (dataJson != null) File.WriteAllText(Path.Combine(dir, FroggyConfig.DataFileName), dataJson);
+            return Path.Combine(dir, "FroggyMod2026.dll");
+        }
 
         private static GameObject Sleeping(string name)
         {
