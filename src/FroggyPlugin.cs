@@ -8,13 +8,8 @@
  */
 using BepInEx;
 using HarmonyLib;
-using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
-using System.Reflection;
-using System.Reflection.Emit;
 
 namespace FroggyMod
 {

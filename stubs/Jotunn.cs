@@ -38,18 +38,6 @@ namespace Jotunn.Utils
     }
 }
 
-namespace Jotunn.Entities
-{
-    // Placeholder: the plugin names this namespace but calls nothing in it.
-    internal static class Placeholder { }
-}
-
-namespace Jotunn.Extensions
-{
-    // Placeholder: the plugin names this namespace but calls nothing in it.
-    internal static class Placeholder { }
-}
-
 namespace Jotunn.Managers
 {
     public class ConfigurationSynchronizationEventArgs : EventArgs

@@ -5,7 +5,6 @@
  * the same way. Weapon and aoe hits are counted separately. Unresolved item names and aoe names
  * are gathered into the Applier.Summary line.
  */
-using HarmonyLib;
 using System.Collections.Generic;
 
 namespace FroggyMod.Patches

@@ -6,7 +6,6 @@
  * counts the entries it applied, collects the names it could not resolve and ends with one
  * Applier.Summary line.
  */
-using HarmonyLib;
 using System.Collections.Generic;
 
 namespace FroggyMod.Patches

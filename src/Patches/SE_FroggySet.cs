@@ -2,8 +2,6 @@
  * Defines a stats status effect that holds multipliers for max health, stamina and eitr, where 1
  * means unchanged. It appends an optional extra line to the tooltip.
  */
-using HarmonyLib;
-using UnityEngine;
 
 namespace FroggyMod.Patches
 {
