@@ -63,7 +63,7 @@ namespace FroggyMod.Patches
                     // already been written and counted in damages.
                     if (comp == null) { missingAoe.Add(name); continue; }
                     string aoeBefore = Applier.Describe(comp.m_damage);
-                    comp.m_damage = Applier.ApplyDamages(comp.m_damage, o.Obj("aoe").Obj("damages"));
+                    comp.m_damage = Applier.ApplyDamages(comp.m_damage, aoe.Obj("damages"));
                     Applier.Verbose("  aoe " + name + ": [" + aoeBefore + "] -> [" + Applier.Describe(comp.m_damage) + "]");
                     aoes++;
                 }
